@@ -1,0 +1,12 @@
+namespace BraroRen.TypograFix
+{
+  /// <summary>
+  /// Failure is 0, so a default or unset status reads as Failure, never Success.
+  /// </summary>
+  public enum ConversionStatus
+  {
+    Failure = 0,
+    Malformed = 1,
+    Success = 2,
+  }
+}
