@@ -61,10 +61,10 @@ namespace TypograFix
 			get { return convertFiAndFl; }
 			set
 			{
-				// Listeners are notified before the field changes, so a handler that reads
-				// ConvertFiAndFl during the event still sees the old value.
-				NotifyPropertyChanged("ConvertFiAndFl");
+				// The field changes before listeners are notified, so a handler that reads
+				// ConvertFiAndFl during the event sees the new value.
 				convertFiAndFl = value;
+				NotifyPropertyChanged("ConvertFiAndFl");
 			}
 		}
 

@@ -410,6 +410,13 @@ namespace TypograFix
 						sb.Append("&sup" + text[i + 1] + ";");
 						i++;
 						continue;
+					case 'f':
+						if (CannotReplace)
+							goto default;
+						if (!options.ConvertFiAndFl || i + 1 == text.Length || "il".IndexOf(text[i + 1]) == -1) goto default;
+						sb.Append(text[i + 1] == 'i' ? "&#64257;" : "&#64258;");
+						i++;
+						continue;
 					case '@':
 						if (CannotReplace)
 							goto default;
