@@ -158,4 +158,10 @@ namespace BraroRen.TypograFix.Common
     PlusesAndMinuses,
     SingleLine
   }
+
+  public enum SyntaxMarkupOptions
+  {
+    BlockquoteCode,
+    Twitter
+  }
 }

@@ -1159,7 +1159,7 @@ namespace BraroRen.TypograFix.Common
             set
             {
                 syntaxhighlightingoptions = value;
-                OnPropertyChanged("SyntaxHighlightingOptions");
+                OnPropertyChanged("ProgrammingLanguage");
             }
         }
 

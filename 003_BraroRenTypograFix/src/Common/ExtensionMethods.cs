@@ -5,7 +5,9 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.IO;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 
 namespace BraroRen.TypograFix.Common
 {
@@ -158,6 +160,48 @@ namespace BraroRen.TypograFix.Common
             return matches.Cast<Match>()
                           .Where(m => text.StartsWith(m.Groups[1].Value))
                           .Any();
+        }
+
+        public static ConversionOptions DeepCopy(this ConversionOptions options)
+        {
+            var copy = new ConversionOptions();
+            copy.CopyFrom(options);
+            return copy;
+        }
+
+        public static void SaveImageAsPng(this BitmapSource image, string fileName)
+        {
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            using (var stream = File.Create(fileName))
+            {
+                encoder.Save(stream);
+            }
+        }
+
+        /// <summary>
+        /// Lowercase names in the order of U+03B1 to U+03C9; U+03C2 is the final sigma.
+        /// </summary>
+        private static readonly string[] greekLetterNames =
+        {
+            "alpha", "beta", "gamma", "delta", "epsilon", "zeta", "eta", "theta", "iota", "kappa", "lambda", "mu",
+            "nu", "xi", "omicron", "pi", "rho", "final sigma", "sigma", "tau", "upsilon", "phi", "chi", "psi", "omega"
+        };
+
+        /// <summary>
+        /// The English name of a Greek letter, capitalized for a capital letter; empty for any
+        /// other character.
+        /// </summary>
+        public static string GreekLetterName(this char letter)
+        {
+            if (letter >= '\u03B1' && letter <= '\u03C9')
+                return greekLetterNames[letter - '\u03B1'];
+            if (letter >= '\u0391' && letter <= '\u03A9')
+            {
+                var name = greekLetterNames[letter - '\u0391'];
+                return char.ToUpperInvariant(name[0]) + name.Substring(1);
+            }
+            return string.Empty;
         }
 
         private static readonly char[] hexDigits = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F' };

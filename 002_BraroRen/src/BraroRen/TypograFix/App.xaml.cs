@@ -5,7 +5,7 @@ namespace BraroRen.TypograFix
     using System.Windows;
     using System.Windows.Threading;
     using Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.SqlServer.MessageBox;
     using ServiceStack.Text;
     using Properties = BraroRen.TypograFix.Properties;

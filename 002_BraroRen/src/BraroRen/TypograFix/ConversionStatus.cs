@@ -8,5 +8,9 @@ namespace BraroRen.TypograFix
     Failure = 0,
     Malformed = 1,
     Success = 2,
+    /// <summary>
+    /// Shown before the first conversion has run.
+    /// </summary>
+    Unknown = 3,
   }
 }

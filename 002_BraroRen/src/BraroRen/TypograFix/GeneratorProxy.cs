@@ -1,12 +1,13 @@
 using BraroRen.TypograFix.Common;
+using BraroRen.TypograFixImpl;
 
 namespace BraroRen.TypograFix
 {
     public sealed class GeneratorProxy
     {
-		private readonly IGenerator generator;
+		private readonly Generator generator;
 
-		public GeneratorProxy(IGenerator generator)
+		public GeneratorProxy(Generator generator)
 		{
 			this.generator = generator;
 		}

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace BraroRen.TypograFix
 {
-  public sealed class HtmlBuilder
+  public class HtmlBuilder
   {
     private readonly StringBuilder sb;
     private int indentLevel;

@@ -21,7 +21,8 @@ using BraroRen.TypograFix.HtmlZen;
 using BraroRen.TypograFix.Pages;
 using BraroRen.TypograFix.Properties;
 using BraroRen.TypograFixImpl;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Microsoft.Win32;
 using Microsoft.SqlServer.MessageBox;
 using Image = System.Windows.Controls.Image;
@@ -910,11 +911,10 @@ margin-bottom: 0.643em; }"
         {
             if (e.Key == Key.Return)
             {
-                // Enter looks for the next match after the last one. This overload compares
-                // case-sensitively with the current culture, unlike the case-insensitive first
+                // Enter looks for the next match after the last one, ignoring case like the first
                 // search in OnSearchTextChanged. With no further match lastSearchIndex stays put,
                 // so repeated Enter does nothing.
-                var index = tbIn.Text.IndexOf(TbSearch.Text, lastSearchIndex + 1);
+                var index = tbIn.Text.IndexOf(TbSearch.Text, lastSearchIndex + 1, StringComparison.InvariantCultureIgnoreCase);
                 if (index >= 0)
                 {
                     // tbIn takes focus to make the selection, then focus returns to the search box
@@ -1033,9 +1033,10 @@ margin-bottom: 0.643em; }"
             var presetName = cbPresets.Text;
             if (OptionPresets.ContainsKey(presetName))
             {
-                // Deep copy so edits to the loaded options leave the preset unchanged.
-                App.ConversionOptions = OptionPresets[presetName].DeepCopy();
-                propGrid.SelectedObject = App.ConversionOptions;
+                // Deep copy so edits to the loaded options leave the preset unchanged. Swapped through
+                // UpdateOptions, like a slot click, so grid edits keep re-converting.
+                UpdateOptions(OptionPresets[presetName].DeepCopy());
+                DoUpdate();
             }
             else
             {

@@ -2,7 +2,6 @@ namespace BraroRen.TypograFix.Converters
 {
     using System;
     using System.Globalization;
-    using Common;
 
     using System.Windows.Data;
     using System.Windows.Media;
@@ -13,7 +12,7 @@ namespace BraroRen.TypograFix.Converters
         #region IValueConverter Members
 
         /// <summary>
-        /// Any status other than OK, Warning or Error is shown gray. The value must be a
+        /// Success is shown green, Malformed yellow and Failure red; any other status is gray. The value must be a
         /// ConversionStatus, and null throws on unboxing.
         /// </summary>
         public object Convert(object value,
@@ -25,13 +24,13 @@ namespace BraroRen.TypograFix.Converters
 
             switch (s)
             {
-                case ConversionStatus.OK:
+                case ConversionStatus.Success:
                     return Brushes.Green;
 
-                case ConversionStatus.Warning:
+                case ConversionStatus.Malformed:
                     return Brushes.Yellow;
 
-                case ConversionStatus.Error:
+                case ConversionStatus.Failure:
                     return Brushes.Red;
 
                 default:
@@ -44,9 +43,9 @@ namespace BraroRen.TypograFix.Converters
                                   object parameter,
                                   CultureInfo culture)
         {
-            // A brush cannot be mapped back to a status, so this always yields OK whatever the
-            // input.
-            return ConversionStatus.OK;
+            // A brush cannot be mapped back to a status, so this always yields Success whatever
+            // the input.
+            return ConversionStatus.Success;
         }
 
         #endregion

@@ -3,6 +3,7 @@ namespace BraroRen.TypograFix.Pages
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Interop;
+    using Common;
     using Microsoft.SqlServer.MessageBox;
 
     public partial class MathjaxEditor : UserControl

@@ -6,7 +6,7 @@ namespace BraroRen.TypograFix.Common
     /// Each member's Description attribute holds the label shown in option lists, not the member
     /// name.
     /// </summary>
-    public enum SyntaxHighlightingOptions
+    public enum ProgrammingLanguage
     {
         /// <summary>
         /// None is the default value zero, so unset options mean no colouring.

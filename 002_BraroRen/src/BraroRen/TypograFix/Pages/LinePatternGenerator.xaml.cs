@@ -1,0 +1,13 @@
+namespace BraroRen.TypograFix.Pages
+{
+    /// <summary>
+    /// Interaction logic for LinePatternGenerator.xaml
+    /// </summary>
+    public partial class LinePatternGenerator
+    {
+        public LinePatternGenerator()
+        {
+            InitializeComponent();
+        }
+    }
+}
