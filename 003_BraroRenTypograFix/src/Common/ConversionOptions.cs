@@ -188,8 +188,9 @@ namespace BraroRen.TypograFix.Common
             FreeformContextualLigatures = false;
             FreeformStandardLigatures = true;
             FreeformStylisticSet = 0;
-            FreeformLineSpacing = 20;
-            FreeformBaseline = 25;
+            // The baseline sits at 80 percent of the line spacing, as its description advises.
+            FreeformLineSpacing = 25;
+            FreeformBaseline = 20;
             StringColor = Colors.Brown;
             CommentColor = Colors.DarkGreen;
             KeywordColor = Colors.DarkBlue;
