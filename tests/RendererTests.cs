@@ -21,15 +21,16 @@ namespace TypograFix.Tests
         [Fact]
         public void StateModelBecomesStatelessCodeAndAGraphPicture()
         {
-            var model = StateModelParser.Parse("machine: Door DoorState DoorTrigger\nopen:Closed->Open\nclose:Open->Closed|isUnlocked\n");
+            var model = StateModelParser.Parse("machine: Door DoorState DoorTrigger\nopen:Closed->Open\nclose:Open->Closed|isUnlocked\nOpen:Ajar,Wide\n");
 
             var code = new CSharpStateModelPrinter().Render(model, null);
             var nl = Environment.NewLine;
-            Assert.Contains("enum DoorState" + nl + "{" + nl + "  Closed," + nl + "  Open," + nl + "}", code);
+            Assert.Contains("enum DoorState" + nl + "{" + nl + "  Closed," + nl + "  Open," + nl + "  Ajar," + nl + "  Wide," + nl + "}", code);
             Assert.Contains("enum DoorTrigger" + nl + "{" + nl + "  open," + nl + "  close," + nl + "}", code);
             Assert.Contains("var Door = new StateMachine<DoorState, DoorTrigger>(DoorState.Closed);", code);
             Assert.Contains("Door.Configure(DoorState.Closed)" + nl + "  .Permit(DoorTrigger.open, DoorState.Open);", code);
             Assert.Contains("  .PermitIf(DoorTrigger.close, DoorState.Closed, () => isUnlocked);", code);
+            Assert.Contains("Door.Configure(DoorState.Ajar)" + nl + "  .SubstateOf(DoorState.Open);", code);
 
             var graph = new VisualStateModelPrinter().Render(model, new RasterizationOptions());
             using (var bitmap = DirectedGraphRenderer.RenderGraph(graph))
