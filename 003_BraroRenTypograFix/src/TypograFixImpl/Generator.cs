@@ -33,7 +33,7 @@ namespace BraroRen.TypograFixImpl
         private static readonly Regex blockTag = new Regex(@"^\s*<(p|h[1-6]|ul|ol|li|table|blockquote|pre|div)\b", RegexOptions.IgnoreCase);
         private static readonly Regex codeBlockStart = new Regex(@"^\{\{(.?)$");
         private static readonly Regex wikiHeading = new Regex(@"^(={1,6})\s+(.*?)\s+\1$");
-        private static readonly Regex ruleLine = new Regex(@"^[+\-|\s]+$");
+        private static readonly Regex ruleLine = new Regex(@"^[+|][+\-|\s]*[+|]$");
         private static readonly Regex entity = new Regex(@"\G&(#\d+|#x[0-9a-fA-F]+|[a-zA-Z][a-zA-Z0-9]*);");
         private static readonly Regex anyTag = new Regex(@"<(/?)([a-zA-Z][a-zA-Z0-9]*)[^>]*?(/?)>");
         private static readonly Regex heading = new Regex(@"<h([1-6])([^>]*)>(.*?)</h\1>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -183,6 +183,7 @@ namespace BraroRen.TypograFixImpl
                     rawDepth = Math.Max(0, rawDepth + (m.Groups[1].Value == "/" ? -1 : 1));
 
                 Match match;
+                List<string> tableLines;
                 if (inRaw)
                 {
                     output.Add(line);
@@ -228,21 +229,18 @@ namespace BraroRen.TypograFixImpl
                 {
                     output.Add("<h{0}>{1}</h{0}>".ƒ(match.Groups[1].Length, match.Groups[2].Value));
                 }
-                else if (IsTableLine(line))
+                else if ((tableLines = lines.Skip(i).TakeWhile(l => IsTableLine(l, options)).ToList()).Any(l => !IsRuleLine(l, options)))
                 {
                     var table = new HtmlBuilder().Append("<table>");
-                    for (; i < lines.Length && IsTableLine(lines[i]); i++)
+                    foreach (var row in tableLines.Where(l => !IsRuleLine(l, options)).Select(l => l.Trim()))
                     {
-                        var row = lines[i].Trim();
-                        if (options.QTableOptions == QTableOptions.PlusesAndMinuses && ruleLine.IsMatch(row))
-                            continue;
                         var cells = row.Substring(1, row.Length - 2).Split('|');
                         table.Append(nl).Append("<tr>");
                         foreach (var cell in cells)
                             table.Append("<td>").Append(cell.Trim()).Append("</td>");
                         table.Append("</tr>");
                     }
-                    i--;
+                    i += tableLines.Count - 1;
                     output.Add(table.Append(nl).Append("</table>").ToString());
                 }
                 else
@@ -272,11 +270,25 @@ namespace BraroRen.TypograFixImpl
             return string.Join(nl, output);
         }
 
-        private static bool IsTableLine(string line)
+        /// <summary>
+        /// A row of a quick table: it starts and ends with | and holds another |. Under
+        /// PlusesAndMinuses a rule line (+---+ or |---|) is a line of the table too.
+        /// </summary>
+        private static bool IsTableLine(string line, ConversionOptions options)
         {
             var trimmed = line.Trim();
             return trimmed.Length > 2 && trimmed[0] == '|' && trimmed[trimmed.Length - 1] == '|'
-                   && trimmed.IndexOf('|', 1, trimmed.Length - 2) >= 0;
+                   && trimmed.IndexOf('|', 1, trimmed.Length - 2) >= 0
+                   || IsRuleLine(line, options);
+        }
+
+        /// <summary>
+        /// Under PlusesAndMinuses, a line that starts and ends with + or | and holds only + - |
+        /// and spaces: it draws the table and gives no row.
+        /// </summary>
+        private static bool IsRuleLine(string line, ConversionOptions options)
+        {
+            return options.QTableOptions == QTableOptions.PlusesAndMinuses && ruleLine.IsMatch(line.Trim());
         }
 
         /// <summary>
@@ -1037,29 +1049,64 @@ namespace BraroRen.TypograFixImpl
         }
 
         /// <summary>
-        /// A block comment drawn as an image with the image comment settings; returns its path.
+        /// A block comment drawn with GDI+ in the image comment settings: the measured text plus
+        /// the padding, on the background colour, with the rendering hint. Saved as a PNG in the
+        /// temp folder, named ImageCommentsPrefix plus a hash of the comment and settings; returns its path.
         /// </summary>
         private static string CommentImage(ConversionOptions options, string comment)
         {
-            var markup = options.ImageCommentFont.InSquareBrackets()
-                         + options.ImageCommentFontSize.ToString(System.Globalization.CultureInfo.InvariantCulture).InSquareBrackets()
-                         + ("#" + options.ImageCommentsForegroundColor.AsHex()).InSquareBrackets()
-                         + comment;
-            var imageOptions = options.DeepCopy();
-            imageOptions.FreeformPrefix = options.ImageCommentsPrefix;
-            return RegenerateFreeformImage(imageOptions, markup, int.MaxValue, true);
+            var padding = options.ImageCommentsPadding;
+            var path = TempImagePath(options.ImageCommentsPrefix, comment, options.ImageCommentFont, options.ImageCommentFontSize,
+                                     padding.Left, padding.Top, padding.Right, padding.Bottom, options.ImageCommentsBackgroundColor,
+                                     options.ImageCommentsForegroundColor, options.ImageCommentsRendering);
+            if (File.Exists(path))
+                return path;
+
+            using (var font = new Font(options.ImageCommentFont, options.ImageCommentFontSize))
+            {
+                Size size;
+                using (var probe = new Bitmap(1, 1))
+                using (var g = Graphics.FromImage(probe))
+                {
+                    g.TextRenderingHint = options.ImageCommentsRendering;
+                    size = Size.Ceiling(g.MeasureString(comment, font));
+                }
+                using (var bitmap = new Bitmap(size.Width + (int) Math.Ceiling(padding.Left + padding.Right),
+                                               size.Height + (int) Math.Ceiling(padding.Top + padding.Bottom)))
+                {
+                    using (var g = Graphics.FromImage(bitmap))
+                    using (var brush = new SolidBrush(options.ImageCommentsForegroundColor.ToDrawingColor()))
+                    {
+                        g.TextRenderingHint = options.ImageCommentsRendering;
+                        g.Clear(options.ImageCommentsBackgroundColor.ToDrawingColor());
+                        g.DrawString(comment, font, brush, (float) padding.Left, (float) padding.Top);
+                    }
+                    bitmap.Save(path, ImageFormat.Png);
+                }
+            }
+            return path;
         }
 
         /// <summary>
-        /// The comment image's background, margin and padding as CSS on its img tag.
+        /// The comment image's margin, which lies outside the picture, as CSS on its img tag.
         /// </summary>
         private static string CommentImageStyle(ConversionOptions options)
         {
-            Func<System.Windows.Thickness, string> css = t => string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                                                                              "{0}px {1}px {2}px {3}px", t.Top, t.Right, t.Bottom, t.Left);
-            return "background-color: #{0}; margin: {1}; padding: {2}".ƒ(options.ImageCommentsBackgroundColor.AsHex(),
-                                                                         css(options.ImageCommentsMargin),
-                                                                         css(options.ImageCommentsPadding));
+            var t = options.ImageCommentsMargin;
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                                 "margin: {0}px {1}px {2}px {3}px", t.Top, t.Right, t.Bottom, t.Left);
+        }
+
+        /// <summary>
+        /// A PNG's path in the temp folder: the prefix plus a hash of the settings, so the same
+        /// input gives the same file.
+        /// </summary>
+        private static string TempImagePath(string prefix, params object[] settings)
+        {
+            string hash;
+            using (var md5 = MD5.Create())
+                hash = BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(string.Join("|", settings)))).Replace("-", string.Empty);
+            return Path.Combine(Path.GetTempPath(), prefix + hash + ".png");
         }
 
         /// <summary>
@@ -1071,15 +1118,11 @@ namespace BraroRen.TypograFixImpl
         {
             var width = Math.Min(maxWidth, options.FreeformMaxWidth);
             var height = options.FreeformMaxHeight;
-            var settings = string.Join("|", markup, width, height, transparent, options.FreeformFontFamily,
-                                       options.FreeformFontSize, options.FreeformSmallCaps, options.FreeformItalic,
-                                       options.FreeformContextualLigatures, options.FreeformStandardLigatures,
-                                       options.FreeformSwash, options.FreeformStylisticSet, options.FreeformLineSpacing,
-                                       options.FreeformBaseline);
-            string hash;
-            using (var md5 = MD5.Create())
-                hash = BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(settings))).Replace("-", string.Empty);
-            var path = Path.Combine(Path.GetTempPath(), options.FreeformPrefix + hash + ".png");
+            var path = TempImagePath(options.FreeformPrefix, markup, width, height, transparent, options.FreeformFontFamily,
+                                     options.FreeformFontSize, options.FreeformSmallCaps, options.FreeformItalic,
+                                     options.FreeformContextualLigatures, options.FreeformStandardLigatures,
+                                     options.FreeformSwash, options.FreeformStylisticSet, options.FreeformLineSpacing,
+                                     options.FreeformBaseline);
             if (File.Exists(path))
                 return path;
 
