@@ -75,6 +75,9 @@ namespace TypograFixStandalone
 					case '<':
 						b.Append('<');
 						StringBuilder sbTag = new StringBuilder();
+						// The tag name is pushed once, at the first whitespace or at '>'.
+						bool pushed = false;
+						int tagStart = i;
 						// Here skip every character until '>'. However, lots of stuff may
 						// be between < and >...
 						for (++i; i < text.Length; ++i)
@@ -90,17 +93,20 @@ namespace TypograFixStandalone
 								}
 							else if (Char.IsWhiteSpace(text[i]))
 							{
-								// Finish saving the tag name whenever whitespace's met
-								context.Push(sbTag.ToString());
+								// Finish saving the tag name at the first whitespace
+								if (!pushed)
+									context.Push(sbTag.ToString());
+								pushed = true;
 								Trace.WriteLine("The string '" + sbTag + "' has been pushed, items count = " + context.Count);
 							}
 							else if (text[i] == '/')
 							{
 								// Capture the whole tag name that is being closed
 								sbTag = new StringBuilder();
-								// Any slash inside a tag pops one entry, the closing tag name
+								// A closing tag, or a self-closing one whose name was pushed, pops one
+								// entry; "<br/>" pushed nothing and pops nothing. The closing tag name
 								// itself is never compared with what is popped.
-								string poppedTag = context.Count > 0 ? context.Pop() : null;
+								string poppedTag = (i == tagStart + 1 || pushed) && context.Count > 0 ? context.Pop() : null;
 								Trace.WriteLine("Popped " + poppedTag + " off context stack, items remaining = " + context.Count);
 								for (++i; i < text.Length; ++i)
 								{
@@ -115,7 +121,8 @@ namespace TypograFixStandalone
 							{
 								// A tag with no attributes is pushed here; with attributes its
 								// name was pushed at the first whitespace.
-								context.Push(sbTag.ToString());
+								if (!pushed)
+									context.Push(sbTag.ToString());
 								Trace.WriteLine("The string '" + sbTag + "' has been pushed, items count = " + context.Count);
 								break;
 							}
@@ -216,10 +223,9 @@ namespace TypograFixStandalone
 					// surrounded at the beginning or end of line, with whitespace between the dots".
 					// That way we don't interfere with file access i.e. '../..'
 					case '.':
+						if (cannotReplace) goto default;
 						if (i + 2 < text.Length && text[i + 1] == '.' && text[i + 2] == '.')
 						{
-							// This check happens before cannotReplace, so a lone "..." between
-							// line breaks is replaced even inside code or pre.
 							if (i > 0 && i + 3 < text.Length)
 							{
 								// Save each character and compare to \r or \n
@@ -237,7 +243,6 @@ namespace TypograFixStandalone
 									break;
 								}
 							}
-							if (cannotReplace) goto default;
 							b.Append("&hellip;");
 							i += 2; // 2 more chars to read
 						}
@@ -284,6 +289,7 @@ namespace TypograFixStandalone
 					// Sup tags after a 1 or 2 digit number
 					case '0': case '1': case '2': case '3': case '4':
 					case '5': case '6': case '7': case '8': case '9':
+						if (cannotReplace) goto default;
 						StringBuilder number = new StringBuilder();
 						int j;
 						// Commas are kept in the number, so "1,001st" is matched as one number.
@@ -413,7 +419,9 @@ namespace TypograFixStandalone
 			// Forces a transform first so the clipboard gets output for the current input, not the
 			// last timer tick.
 			DoUpdate();
-			System.Windows.Forms.Clipboard.SetText(tbOut.Text);
+			// The clipboard takes no empty text, so an empty output copies nothing.
+			if (tbOut.Text.Length > 0)
+				System.Windows.Forms.Clipboard.SetText(tbOut.Text);
 		}
 
 		/// <summary>
