@@ -197,9 +197,11 @@ namespace TypograFix
 						}
 						sb.Append('<');
 						StringBuilder lastTag = new StringBuilder();
+						bool pushed = false;
+						int tagStart = i;
 
 						// Copies the tag through verbatim. The name gathered before the first
-						// space or '>' is pushed; a quoted attribute value is copied whole so a
+						// space or '>' is pushed once; a quoted attribute value is copied whole so a
 						// '>' inside it does not end the tag.
 						while (++i < text.Length)
 						{
@@ -217,15 +219,17 @@ namespace TypograFix
 							}
 							else if (char.IsWhiteSpace(text[i]))
 							{
-								context.Push(lastTag.ToString());
+								if (!pushed)
+									context.Push(lastTag.ToString());
+								pushed = true;
 							}
 							else if (text[i] == '/')
 							{
-								// A '/' anywhere in a tag pops one context entry and copies up to
-								// the '>'. "<br/>" pushes "br" on its space-less path only if a
-								// space comes first.
+								// A '/' that opens a closing tag, or ends a tag whose name was
+								// pushed, pops one context entry; then it copies up to the '>'.
+								// "<br/>" pushes nothing and pops nothing.
 								lastTag = new StringBuilder();
-								if (context.Count > 0)
+								if ((i == tagStart + 1 || pushed) && context.Count > 0)
 									context.Pop();
 								while (++i < text.Length)
 								{
@@ -238,7 +242,8 @@ namespace TypograFix
 							}
 							else if (text[i] == '>')
 							{
-								context.Push(lastTag.ToString());
+								if (!pushed)
+									context.Push(lastTag.ToString());
 								break;
 							}
 							else
@@ -327,7 +332,10 @@ namespace TypograFix
 						}
 						else if (i + 1 < text.Length && " ".Contains(text[i + 1]))
 						{
+							// A quote before a space closes nothing that is open, so it is an
+							// apostrophe, as in "the boys' books", and is not pushed.
 							sb.Append("&rsquo;");
+							continue;
 						}
 						else
 						{
@@ -351,7 +359,7 @@ namespace TypograFix
 						simpleQuotes.Push('"');
 						continue;
 					case '.':
-						if (i + 2 >= text.Length || text[i + 1] != '.' || text[i + 2] != '.')
+						if (CannotReplace || i + 2 >= text.Length || text[i + 1] != '.' || text[i + 2] != '.')
 							goto default;
 						// ellipsis on it's own line
 						if (i > 0.0 && i + 3.0 < text.Length)
@@ -365,8 +373,6 @@ namespace TypograFix
 								continue;
 							}
 						}
-						if (CannotReplace)
-							goto default;
 						sb.Append("&hellip;");
 						i += 2;
 						continue;
@@ -455,7 +461,7 @@ namespace TypograFix
 						continue;
 
 					default:
-						if (text[i] >= '0' && text[i] <= '9')
+						if (text[i] >= '0' && text[i] <= '9' && !CannotReplace)
 						{
 							// Support for printing ordinals and fractions
 							StringBuilder currentNum = new StringBuilder();

@@ -551,7 +551,9 @@ namespace BraroRen.TypograFixImpl
                         }
                         else if (i + 1 < text.Length && text[i + 1] == ' ')
                         {
+                            // An apostrophe, as in "the boys' books": not pushed.
                             sb.Append("&rsquo;");
+                            continue;
                         }
                         else
                         {
@@ -574,7 +576,7 @@ namespace BraroRen.TypograFixImpl
                         continue;
 
                     case '.':
-                        if (i + 2 >= text.Length || text[i + 1] != '.' || text[i + 2] != '.')
+                        if (cannotReplace() || i + 2 >= text.Length || text[i + 1] != '.' || text[i + 2] != '.')
                             goto default;
                         // ellipsis on its own line
                         if (options.VerticalEllipsis && i > 0 && i + 3 < text.Length)
@@ -586,8 +588,6 @@ namespace BraroRen.TypograFixImpl
                                 continue;
                             }
                         }
-                        if (cannotReplace())
-                            goto default;
                         sb.Append("&hellip;");
                         i += 2;
                         continue;
@@ -714,7 +714,7 @@ namespace BraroRen.TypograFixImpl
                         continue;
 
                     default:
-                        if (text[i] >= '0' && text[i] <= '9')
+                        if (text[i] >= '0' && text[i] <= '9' && !cannotReplace())
                         {
                             // Ordinals: "1,021st" gives "1,021<sup>st</sup>".
                             var currentNum = new StringBuilder();
