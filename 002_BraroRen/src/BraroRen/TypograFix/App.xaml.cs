@@ -23,6 +23,12 @@ namespace BraroRen.TypograFix
         internal static StoredEntries StoredEntries2 { get; set; }
         internal static PrintOptions PrintOptions { get; set; }
 
+        /// <summary>
+        /// Set once every stored setting has been read, so that a failed load is not overwritten
+        /// with defaults on exit.
+        /// </summary>
+        private static bool settingsLoaded;
+
         public App()
         {
             this.container = new UnityContainer();
@@ -152,6 +158,8 @@ namespace BraroRen.TypograFix
                 }
             }
 
+            settingsLoaded = true;
+
             // Unity builds the window and supplies its constructor dependencies. ShowDialog blocks
             // until the window closes.
             var w = this.container.Resolve<MainWindow>();
@@ -161,11 +169,14 @@ namespace BraroRen.TypograFix
 
         /// <summary>
         /// Writes all five values back, serialising the two collections to JSON in the same shape
-        /// that startup reads. Any failure is shown to the user and not rethrown, so the exit and
+        /// that startup reads, unless startup failed to read them, in which case the stored values
+        /// stay as they are. Any failure is shown to the user and not rethrown, so the exit and
         /// crash paths that call this do not throw again.
         /// </summary>
         public static void SaveSettings()
         {
+            if (!settingsLoaded)
+                return;
             try
             {
                 global::BraroRen.TypograFix.Properties.Settings.Default["EntryText"] = EntryText;

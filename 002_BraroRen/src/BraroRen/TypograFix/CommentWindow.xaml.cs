@@ -39,14 +39,25 @@ namespace BraroRen.TypograFix
         return;
       }
 
-      SmtpClient client = new SmtpClient("smtp.googlemail.com",465);
-      client.EnableSsl = true;
-      // The user's e-mail text becomes the From address, so text that is not an e-mail address
-      // throws FormatException here.
-      client.Send(tbEmail.Text,
-                  "author@mail.example",
-                  "TypograFix message from " + tbName.Text,
-                  tbComment.Text);
+      // SmtpClient speaks STARTTLS only, which the server offers on port 587.
+      try
+      {
+        using (SmtpClient client = new SmtpClient("smtp.googlemail.com", 587))
+        {
+          client.EnableSsl = true;
+          // The user's e-mail text becomes the From address, so text that is not an e-mail
+          // address throws FormatException here; it is shown like a failed send.
+          client.Send(tbEmail.Text,
+                      "author@mail.example",
+                      "TypograFix message from " + tbName.Text,
+                      tbComment.Text);
+        }
+      }
+      catch (Exception ex) when (ex is FormatException || ex is SmtpException)
+      {
+        MessageBox.Show("Cannot send message: " + ex.Message, "Cannot send message",
+                        MessageBoxButton.OK, MessageBoxImage.Error);
+      }
 
 
     }

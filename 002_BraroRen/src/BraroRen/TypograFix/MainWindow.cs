@@ -509,14 +509,14 @@ margin-bottom: 0.643em; }"
                 // Alt+minus inserts an en dash entity and Ctrl+minus an em dash, and the caret
                 // moves past it.
                 tbIn.SelectedText = "&ndash;";
-                tbIn.SelectionStart += tbIn.SelectedText.Length;
+                tbIn.Select(tbIn.SelectionStart + tbIn.SelectedText.Length, 0);
                 e.Handled = true;
             }
 
             if (e.Key == Key.OemMinus && Keyboard.Modifiers == ModifierKeys.Control)
             {
                 tbIn.SelectedText = "&mdash;";
-                tbIn.SelectionStart += tbIn.SelectedText.Length;
+                tbIn.Select(tbIn.SelectionStart + tbIn.SelectedText.Length, 0);
                 e.Handled = true;
             }
 

@@ -102,7 +102,8 @@ namespace BraroRen.TypograFix.HtmlZen
 
             // This must run before the inner entity is rendered below, so the image picks up the
             // class.
-            if (Name.ToUpperInvariant() == "P" && innerEntity != null && innerEntity.Name.ToUpperInvariant() == "IMG")
+            if (Name.ToUpperInvariant() == "P" && innerEntity != null && innerEntity.Name.ToUpperInvariant() == "IMG"
+                && !(" " + innerEntity.Classes + " ").Contains(" alignright "))
                 innerEntity.AddClass("alignright");
 
             if (Name.ToUpperInvariant() == "CARD")
@@ -171,7 +172,8 @@ namespace BraroRen.TypograFix.HtmlZen
 
             for (var i = 0; i < textLength; i++)
             {
-                var delta = i + 1 == textLength ? 1 : 0;
+                // The last character ends the last token and belongs to it, unless it is a symbol.
+                var delta = i + 1 == textLength && !Resources.ZenSymbols.Contains(text[i].ToString()) ? 1 : 0;
                 var length = i - start + delta;
 
                 // Each token runs from start up to the next symbol in ZenSymbols, or through the

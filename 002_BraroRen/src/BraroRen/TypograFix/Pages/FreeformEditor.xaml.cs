@@ -62,11 +62,15 @@ namespace BraroRen.TypograFix.Pages
             conversionOptions = new ConversionOptions();
             InitializeComponent();
 
-            // The property is static, so each new editor replaces the options instance that every
-            // editor and both renderers read.
-            RasterizationOptions = new RasterizationOptions();
+            // The property is static: the first editor creates the options instance that every
+            // editor and both renderers read, and later editors share it.
+            if (RasterizationOptions == null)
+                RasterizationOptions = new RasterizationOptions();
 
             Loaded += FreeformEditor_Loaded;
+            // The running timer roots the editor, so it stops while the editor is unloaded and
+            // starts again when it is loaded.
+            Unloaded += (s, a) => updateTimer.Stop();
 
             updateTimer = new System.Windows.Forms.Timer();
             // The preview is rebuilt up to ten times a second (every 100 ms), whether or not the
@@ -119,6 +123,9 @@ namespace BraroRen.TypograFix.Pages
         /// </summary>
         private void CopyToClipboard(object sender, RoutedEventArgs e)
         {
+            // Nothing has been rendered yet.
+            if (CurrentImage == null)
+                return;
             Clipboard.SetImage(CurrentImage);
             MessageBox.Show(string.Format("Image with size {0}x{1} has been placed on the clipboard",
                 CurrentImage.Width, CurrentImage.Height));
@@ -126,6 +133,7 @@ namespace BraroRen.TypograFix.Pages
 
         void FreeformEditor_Loaded(object sender, RoutedEventArgs e)
         {
+            updateTimer.Start();
             // The grid edits the shared options object in place, so changes appear on the next
             // render.
             propGrid2.SelectedObject = RasterizationOptions;
@@ -363,12 +371,13 @@ namespace BraroRen.TypograFix.Pages
         }
 
         /// <summary>
-        /// CopyPixels does no format conversion, so the source must already have 4 bytes per pixel
-        /// in premultiplied ARGB order. For 800x600 the stride is 3200 and the buffer is 1,920,000
-        /// bytes.
+        /// CopyPixels does no format conversion, so the source is first converted to 4 bytes per
+        /// pixel in premultiplied ARGB order. For 800x600 the stride is 3200 and the buffer is
+        /// 1,920,000 bytes.
         /// </summary>
         static Bitmap GetBitmap(BitmapSource source)
         {
+            source = new FormatConvertedBitmap(source, System.Windows.Media.PixelFormats.Pbgra32, null, 0);
             Bitmap bmp = new Bitmap(
               source.PixelWidth,
               source.PixelHeight,

@@ -44,11 +44,14 @@ function updateMath()
 
         /// <summary>
         /// Every edit replaces the whole body with the raw text, read as HTML, and then queues a
-        /// new typeset pass.
+        /// new typeset pass. Before the initial page has loaded there is no document yet, and the
+        /// next edit after it fills the body.
         /// </summary>
         private void OnTextChanged(object sender, TextChangedEventArgs e)
         {
             dynamic document = mathjaxBrowser.Document as mshtml.HTMLDocument;
+            if (document == null)
+                return;
             document.body.innerHTML = tbIn.Text;
 
             mathjaxBrowser.InvokeScript("updateMath");

@@ -61,7 +61,8 @@ namespace BraroRen.TypograFix.Pages
             var t2 = new Task<System.Drawing.Bitmap>(() => DirectedGraphRenderer.RenderGraph(graph));
             // The render runs on a pool thread, and the continuation hands the bitmap back through
             // the Dispatcher because CurrentImage is a dependency property owned by the UI thread.
-            t2.ContinueWith(x => Dispatcher.Invoke((Action)(() => SetBitmap(x.Result))));
+            // SetBitmap takes a GDI copy, so the bitmap is disposed once it returns.
+            t2.ContinueWith(x => Dispatcher.Invoke((Action)(() => { using (x.Result) SetBitmap(x.Result); })));
             t2.Start();
         }
 
