@@ -31,6 +31,7 @@ namespace TypograFixStandalone
 		//  NORMAL TAGS (PUSHED AT START AND POPPED AT END): <code>, <pre>
 
 		private static readonly string[] unsuitable = new string[] { "code", "pre", "script" };
+		private static readonly string[] staticTags = new string[] { "br", "img", "hr", "input", "meta", "link" };
 		
 		// Store all kinds of info about the state, context etc. in a Stack so we're not limited to
 		// two recent tags only.
@@ -124,6 +125,10 @@ namespace TypograFixStandalone
 								if (!pushed)
 									context.Push(sbTag.ToString());
 								Trace.WriteLine("The string '" + sbTag + "' has been pushed, items count = " + context.Count);
+								// A static tag such as <br> or <img ...> is popped at once, as if it
+								// were '<img></img>'.
+								if (Array.IndexOf(staticTags, context.Peek().ToLower()) >= 0)
+									context.Pop();
 								break;
 							}
 							else sbTag.Append(text[i]);

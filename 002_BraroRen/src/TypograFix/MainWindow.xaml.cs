@@ -54,6 +54,7 @@ namespace TypograFix
 
 		private static readonly string[] unsuitable = {"code", "pre", "script"};
 		private static readonly string[] codeTags = new[] {"code", "pre"};
+		private static readonly string[] voidTags = {"br", "img", "hr", "input", "meta", "link"};
 
 		#region IDisposable Members
 
@@ -244,6 +245,9 @@ namespace TypograFix
 							{
 								if (!pushed)
 									context.Push(lastTag.ToString());
+								// A void tag such as <br> or <img ...> has no closing tag to pop it.
+								if (Array.IndexOf(voidTags, context.Peek().ToLower()) >= 0)
+									context.Pop();
 								break;
 							}
 							else

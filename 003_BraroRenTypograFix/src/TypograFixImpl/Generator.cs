@@ -362,7 +362,7 @@ namespace BraroRen.TypograFixImpl
                         // Copies the tag through verbatim; a quoted attribute value is copied whole
                         // so a '>' inside it does not end the tag. The name, gathered up to the first
                         // space or '>', is pushed once; a closing tag pops one entry, and so does a
-                        // self-closing tag whose name was pushed.
+                        // self-closing tag whose name was pushed, or a void tag at its '>'.
                         var name = new StringBuilder();
                         var pushed = false;
                         var tagStart = i;
@@ -384,7 +384,11 @@ namespace BraroRen.TypograFixImpl
                                     context.Push(name.ToString());
                                 pushed = true;
                                 if (text[i] == '>')
+                                {
+                                    if (voidTags.Contains(context.Peek().ToLowerInvariant()))
+                                        context.Pop();
                                     break;
+                                }
                             }
                             else if (text[i] == '/')
                             {
