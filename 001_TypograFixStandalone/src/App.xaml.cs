@@ -13,11 +13,7 @@ namespace TypograFixStandalone
 		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 		public void InitializeComponent()
 		{
-			#line 5 "..\..\App.xaml"
 			this.StartupUri = new System.Uri("Window1.xaml", System.UriKind.Relative);
-
-			#line default
-			#line hidden
 		}
 
 

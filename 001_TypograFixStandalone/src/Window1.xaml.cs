@@ -309,7 +309,7 @@ namespace TypograFixStandalone
 						if (j + 1 < text.Length)
 						{
 							// Only the last item counts if it's 21st or 22nd
-							char t = number.ToString().ToCharArray().Last();
+							char t = number.ToString().Last();
 							if (t == '1' && text[j] == 's' && text[j + 1] == 't')
 							{
 								b.Append(number + "<sup>st</sup>");
