@@ -366,7 +366,7 @@ namespace TypograFix
 						if (CannotReplace || i + 2 >= text.Length || text[i + 1] != '.' || text[i + 2] != '.')
 							goto default;
 						// ellipsis on it's own line
-						if (i > 0.0 && i + 3.0 < text.Length)
+						if (i > 0 && i + 3 < text.Length)
 						{
 							char prevCh = text[i - 1];
 							char nextCh = text[i + 3];
@@ -480,7 +480,7 @@ namespace TypograFix
 							}
 							if (j + 1 < text.Length)
 							{
-								char lastDig = currentNum.ToString().ToCharArray().Last();
+								char lastDig = currentNum.ToString().Last();
 								if ((lastDig == '1' && text[j] == 's' && text[j + 1] == 't') ||
 								    (lastDig == '2' && text[j] == 'n' && text[j + 1] == 'd') ||
 								    (lastDig == '3' && text[j] == 'r' && text[j + 1] == 'd') ||
