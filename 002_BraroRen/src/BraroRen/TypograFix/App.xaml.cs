@@ -137,21 +137,21 @@ namespace BraroRen.TypograFix
 
                 if (global::BraroRen.TypograFix.Properties.Settings.Default["OptionPresets"] != null)
                 {
-                    var e1 = global::BraroRen.TypograFix.Properties.Settings.Default["OptionPresets"] as string;
+                    var presets = global::BraroRen.TypograFix.Properties.Settings.Default["OptionPresets"] as string;
 
-                    if (!string.IsNullOrEmpty(e1))
+                    if (!string.IsNullOrEmpty(presets))
                     {
                         try
                         {
                             OptionPresets = (Dictionary<string, ConversionOptions>)
-                                            JsonSerializer.DeserializeFromString(e1,
+                                            JsonSerializer.DeserializeFromString(presets,
                                                                                  typeof(
                                                                                      Dictionary
                                                                                          <string, ConversionOptions>));
                         }
                         catch (Exception ex)
                         {
-                            throw new Exception("Could not deserialize options presets from string '{0}'".ƒ(e1),
+                            throw new Exception("Could not deserialize options presets from string '{0}'".ƒ(presets),
                                                 ex);
                         }
                     }
