@@ -304,7 +304,7 @@ namespace BraroRen.TypograFix
         {
             var input = tbIn.Text;
             Func<Generator, string, Triple<string, string, ConversionStatus>> action = 
-                    (gp, text) =>
+                    (generator, text) =>
                         {
                             var result = new Triple<string, string, ConversionStatus>();
 
@@ -312,7 +312,7 @@ namespace BraroRen.TypograFix
                             string msg = "An exception has occurred";
                             try
                             {
-                                result.First = gp.Generate(text, App.ConversionOptions, 5000, true, out stat, out msg);
+                                result.First = generator.Generate(text, App.ConversionOptions, 5000, true, out stat, out msg);
                             }
                             catch (Exception ex)
                             {
@@ -597,11 +597,9 @@ margin-bottom: 0.643em; }"
         {
             // Unhook the old options before the swap so edits to that object no longer trigger
             // conversion, then hook the new one and show it in the grid.
-            INotifyPropertyChanged obj = App.ConversionOptions;
-            obj.PropertyChanged -= OnConversionOptionsChanged;
+            App.ConversionOptions.PropertyChanged -= OnConversionOptionsChanged;
             App.ConversionOptions = options;
-            obj = App.ConversionOptions;
-            obj.PropertyChanged += OnConversionOptionsChanged;
+            App.ConversionOptions.PropertyChanged += OnConversionOptionsChanged;
             propGrid.SelectedObject = App.ConversionOptions;
         }
 
@@ -618,8 +616,7 @@ margin-bottom: 0.643em; }"
             
             tbIn.Text = App.EntryText;
 
-            INotifyPropertyChanged obj = App.ConversionOptions;
-            obj.PropertyChanged += OnConversionOptionsChanged;
+            App.ConversionOptions.PropertyChanged += OnConversionOptionsChanged;
             propGrid.SelectedObject = App.ConversionOptions;
 
             var assembly = Assembly.GetExecutingAssembly();
@@ -685,14 +682,14 @@ margin-bottom: 0.643em; }"
                     if (i == 0 && j == 17) continue;
 
                     var theChar = chars[i*25 + j];
-                    var butt = new Button();
-                    butt.Width = butt.Height = 23;
-                    butt.Content = theChar.ToString();
-                    butt.SetValue(Grid.RowProperty, i);
-                    butt.SetValue(Grid.ColumnProperty, j);
-                    butt.Margin = new Thickness(3);
-                    butt.ToolTip = new ToolTip {Content = theChar.GreekLetterName()};
-                    butt.Click += (s, args) =>
+                    var button = new Button();
+                    button.Width = button.Height = 23;
+                    button.Content = theChar.ToString();
+                    button.SetValue(Grid.RowProperty, i);
+                    button.SetValue(Grid.ColumnProperty, j);
+                    button.Margin = new Thickness(3);
+                    button.ToolTip = new ToolTip {Content = theChar.GreekLetterName()};
+                    button.Click += (s, args) =>
                         {
                             tbIn.SelectedText = ((Button) s).Content.ToString();
                             tbIn.SelectionLength = 0;
@@ -701,7 +698,7 @@ margin-bottom: 0.643em; }"
                             tbIn.SelectionStart += 1;
                             GreekLetterPopup.IsOpen = false;
                         };
-                    popupGrid.Children.Add(butt);
+                    popupGrid.Children.Add(button);
                 }
             }
 
@@ -713,7 +710,7 @@ margin-bottom: 0.643em; }"
                 // Each lambda captures this per-iteration local. Under C# compilers before version
                 // 5 a foreach variable is shared by all iterations, so capturing option directly
                 // would make every link wrap with the last tag.
-                var tag = new string(wrappingOptions[option].ToCharArray());
+                var tag = wrappingOptions[option];
 
                 hl.Click += (o, _) =>
                         {
@@ -800,10 +797,10 @@ margin-bottom: 0.643em; }"
         private void OnRemoveSaveSlot(object sender, MouseButtonEventArgs e)
         {
             var index = (int) ((Button) sender).Tag;
-            var yes = MessageBox.Show("Are you sure you want to remove slot " + (index + 1) + "?", "TypograFix",
+            var answer = MessageBox.Show("Are you sure you want to remove slot " + (index + 1) + "?", "TypograFix",
                                       MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-            if (yes == MessageBoxResult.Yes)
+            if (answer == MessageBoxResult.Yes)
             {
                 App.StoredEntries2.RemoveAt(index);
 
@@ -900,10 +897,10 @@ margin-bottom: 0.643em; }"
         private void OnSaveIntoSaveSlot(object sender, MouseButtonEventArgs e)
         {
             var index = (int) ((Button) sender).Tag;
-            var r = MessageBox.Show("Overwrite contents of slot " + (index + 1) + "?",
+            var answer = MessageBox.Show("Overwrite contents of slot " + (index + 1) + "?",
                                     "TypograFix", MessageBoxButton.OKCancel, MessageBoxImage.Question);
 
-            if (r == MessageBoxResult.OK)
+            if (answer == MessageBoxResult.OK)
                 App.StoredEntries2[index] = new StoredEntry(tbIn.Text, App.ConversionOptions);
         }
 
