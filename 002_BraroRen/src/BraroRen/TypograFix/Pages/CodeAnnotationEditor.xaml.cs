@@ -39,8 +39,8 @@ namespace BraroRen.TypograFix.Pages
             var theMarkup = editor.Markup;
 
             if(theMarkup.Contains("%%%%")) {
-                var split1 = theMarkup.Split(new[] {"%%%%"}, StringSplitOptions.None);
-                theMarkup = split1[0];
+                var parts = theMarkup.Split(new[] {"%%%%"}, StringSplitOptions.None);
+                theMarkup = parts[0];
             }
 
             var s = Generator.CodeFormat(theMarkup, string.Empty, '#', App.ConversionOptions);
@@ -128,19 +128,19 @@ namespace BraroRen.TypograFix.Pages
         /// Swaps handles the same way as UpdateRendering. Any failure is swallowed, leaving the
         /// previous CurrentImage shown.
         /// </summary>
-        private static void SetBitmap(CodeAnnotationEditor freeformEditor, Bitmap bitmap)
+        private static void SetBitmap(CodeAnnotationEditor editor, Bitmap bitmap)
         {
-            if (freeformEditor.lastBitmap != IntPtr.Zero)
+            if (editor.lastBitmap != IntPtr.Zero)
             {
-                DeleteObject(freeformEditor.lastBitmap);
+                DeleteObject(editor.lastBitmap);
             }
 
             try
             {
-                freeformEditor.lastBitmap = bitmap.GetHbitmap();
+                editor.lastBitmap = bitmap.GetHbitmap();
 
-                freeformEditor.CurrentImage =
-                    Imaging.CreateBitmapSourceFromHBitmap(freeformEditor.lastBitmap,
+                editor.CurrentImage =
+                    Imaging.CreateBitmapSourceFromHBitmap(editor.lastBitmap,
                                                           IntPtr.Zero, Int32Rect.Empty,
                                                           BitmapSizeOptions.FromEmptyOptions())
                     ;

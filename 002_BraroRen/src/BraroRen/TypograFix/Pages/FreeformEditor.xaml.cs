@@ -145,7 +145,6 @@ namespace BraroRen.TypograFix.Pages
 
         private void OnEditorKeyDown(object sender, KeyEventArgs e)
         {
-            Key key = e.Key;
         }
 
         /// <summary>
@@ -194,7 +193,7 @@ namespace BraroRen.TypograFix.Pages
                         bitmapData.Height,
                         bitmapData.Stride,
                         RasterizationOptions.PrimaryFont,
-                        (float) RasterizationOptions.PrimaryFontSize,
+                        RasterizationOptions.PrimaryFontSize,
                         false,
                         false,
                         false,
@@ -289,11 +288,9 @@ namespace BraroRen.TypograFix.Pages
 
         private void UpdateTimerTick(object sender, EventArgs e)
         {
-            FreeformEditor fe = this;
-
             if (Active)
             {
-                UpdatePreview(fe, Markup);
+                UpdatePreview(this, Markup);
             }
         }
 

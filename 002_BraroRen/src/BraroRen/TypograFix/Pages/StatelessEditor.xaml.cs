@@ -58,12 +58,12 @@ namespace BraroRen.TypograFix.Pages
 
             Graph graph = visualPrinter.Render(stateModel, RasterizationOptions);
 
-            var t2 = new Task<System.Drawing.Bitmap>(() => DirectedGraphRenderer.RenderGraph(graph));
+            var renderTask = new Task<System.Drawing.Bitmap>(() => DirectedGraphRenderer.RenderGraph(graph));
             // The render runs on a pool thread, and the continuation hands the bitmap back through
             // the Dispatcher because CurrentImage is a dependency property owned by the UI thread.
             // SetBitmap takes a GDI copy, so the bitmap is disposed once it returns.
-            t2.ContinueWith(x => Dispatcher.Invoke((Action)(() => { using (x.Result) SetBitmap(x.Result); })));
-            t2.Start();
+            renderTask.ContinueWith(x => Dispatcher.Invoke(() => { using (x.Result) SetBitmap(x.Result); }));
+            renderTask.Start();
         }
 
         IntPtr lastBitmap = IntPtr.Zero;
