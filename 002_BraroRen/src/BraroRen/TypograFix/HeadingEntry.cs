@@ -22,7 +22,7 @@ namespace BraroRen.TypograFix
       get
       {
         return new string(
-          Text.ToCharArray().Where(c => Char.IsLetterOrDigit(c)).ToArray());
+          Text.Where(c => Char.IsLetterOrDigit(c)).ToArray());
       }
     }
   }

@@ -49,7 +49,7 @@ namespace BraroRen.TypograFix.Stateless
             return state;
         }
 
-        public void AddTranstion(string trigger, State from, State to, string guard)
+        public void AddTransition(string trigger, State from, State to, string guard)
         {
             Transitions.Add(new Transition { Trigger = trigger, From = from, To = to, Guard = guard });
         }

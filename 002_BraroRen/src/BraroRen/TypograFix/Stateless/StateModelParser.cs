@@ -84,7 +84,7 @@ namespace BraroRen.TypograFix.Stateless
                 State from = model.GetOrMakeState(parts[0]);
                 State to = model.GetOrMakeState(parts[1]);
 
-                model.AddTranstion(transition, from, to, guardPart);
+                model.AddTransition(transition, from, to, guardPart);
             }
         }
 
