@@ -74,20 +74,20 @@ namespace BraroRen.TypograFix.Common
                 throw new Exception("Bitmaps are of different height");
 
             // Comparison stops at the first differing pixel, scanning row by row.
-            for (uint y = 0; y < lhs.Height; ++y)
+            for (int y = 0; y < lhs.Height; ++y)
             {
-                for (uint x = 0; x < lhs.Width; ++x)
+                for (int x = 0; x < lhs.Width; ++x)
                 {
-                    if (lhs.GetPixel((int)x, (int)y) != rhs.GetPixel((int)x, (int)y))
+                    if (lhs.GetPixel(x, y) != rhs.GetPixel(x, y))
                     {
-                        var msg = new StringBuilder(string.Format("Pixel mismatch at ({0},{1}): lhs is {2} rhs is {3} orig is {4}", x, y, lhs.GetPixel((int)x, (int)y), rhs.GetPixel((int)x, (int)y), original.GetPixel((int)x, (int)y)));
+                        var msg = new StringBuilder(string.Format("Pixel mismatch at ({0},{1}): lhs is {2} rhs is {3} orig is {4}", x, y, lhs.GetPixel(x, y), rhs.GetPixel(x, y), original.GetPixel(x, y)));
                         // The five following pixels are listed only when all of them lie inside
                         // the row.
                         if (x + 5 < lhs.Width) // display next five pixels
                         {
                             msg.AppendLine();
-                            for (uint i = 1; i <= 5; ++i)
-                                msg.AppendLine("pixel " + i + " lhs = " + lhs.GetPixel((int)x + (int)i, (int)y)  + " rhs = " + rhs.GetPixel((int)x + (int)i, (int)y) + " orig = " + original.GetPixel((int)x + (int)i, (int)y));
+                            for (int i = 1; i <= 5; ++i)
+                                msg.AppendLine("pixel " + i + " lhs = " + lhs.GetPixel(x + i, y)  + " rhs = " + rhs.GetPixel(x + i, y) + " orig = " + original.GetPixel(x + i, y));
                         }
                         throw new Exception(msg.ToString());
                     }
@@ -134,7 +134,7 @@ namespace BraroRen.TypograFix.Common
             var parts = Regex.Split(s, @"(?<=\r\n)(?!$)");
             // Strips only leading spaces and tabs on each line and joins the pieces back together.
             // For example, "  a\r\n\tb" becomes "a\r\nb".
-            return new string(parts.SelectMany(p => p.TrimStart(new[] { ' ', '\t' }).ToCharArray()).ToArray());
+            return new string(parts.SelectMany(p => p.TrimStart(new[] { ' ', '\t' })).ToArray());
         }
 
         public static string ToErrorMessage(Exception exception)
